@@ -3,9 +3,8 @@ using System.IO;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
-using RenraRel;
+using UBuild;
 
 using BestHTTP;
 

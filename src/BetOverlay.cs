@@ -1,7 +1,7 @@
 using UnityEngine;
 using Assets.Brareto.Scripts.DataTypes;
 using BestHTTP;
-using RenraRel;
+using UBuild;
 
 public class BetOverlay : MonoBehaviour {
 

@@ -18,13 +18,13 @@ public class ChatMessage : MonoBehaviour
 	private UserPage userPage;
 
 	public void Initialize(string message, UserInfo userInfo, bool isMessageFromMe, bool isPrivateMessage) {
-		uiManager = RenraRel.ServiceLocator.GetInstance ().interfaceManager;
+		uiManager = UBuild.ServiceLocator.GetInstance ().interfaceManager;
 		this.authorInfo = userInfo;
 		this.isPrivateMessage = isPrivateMessage;
 		this.isMessageFromMe = isMessageFromMe;
 		messageText.text = message;
 
-		userPage = RenraRel.ServiceLocator.GetInstance ().userPage;
+		userPage = UBuild.ServiceLocator.GetInstance ().userPage;
 		avatar.Show (userInfo.profile_img, userInfo.id);
 	}
 

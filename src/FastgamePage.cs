@@ -25,17 +25,17 @@ public class FastgamePage : MonoBehaviour
     YesNoOverlay yesNoOverlay;
     public void Initialize()
     {
-        serverEventHandler = RenraRel.ServiceLocator.GetInstance().serverEventHandler;
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        newGamePage = RenraRel.ServiceLocator.GetInstance().newGamePage;
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
-        room = RenraRel.ServiceLocator.GetInstance().room;
+        serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        newGamePage = UBuild.ServiceLocator.GetInstance().newGamePage;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
+        room = UBuild.ServiceLocator.GetInstance().room;
         // Handlers are added on every call, so Initialize must run once per instance or each event
         // will be handled more than once.
         serverEventHandler.onRoomCreated += AddRoom;
         serverEventHandler.onRoomUserJoined += json => Refresh();
         serverEventHandler.onFightCanceled += data => Refresh();
-        yesNoOverlay = RenraRel.ServiceLocator.GetInstance().yesNoOverlay;
+        yesNoOverlay = UBuild.ServiceLocator.GetInstance().yesNoOverlay;
         ClearRooms();
     }
 

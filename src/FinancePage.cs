@@ -16,8 +16,8 @@ public class FinancePage : MonoBehaviour
 
     public void Initialize()
     {
-        serverEventHandler = RenraRel.ServiceLocator.GetInstance().serverEventHandler;
-        user = RenraRel.ServiceLocator.GetInstance().user;
+        serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
+        user = UBuild.ServiceLocator.GetInstance().user;
         serverEventHandler.onUserChangeBalance += UpdateBalance;
     }
 

@@ -24,7 +24,7 @@ public class FriendTemplate : MonoBehaviour, IPointerClickHandler
     {
         this.info = info;
         friendName.text = info.name;
-        userPage = RenraRel.ServiceLocator.GetInstance().userPage;
+        userPage = UBuild.ServiceLocator.GetInstance().userPage;
         // A connection type of 1 marks the user as banned and shows the block mask.
         isBanned = connectionType == 1;
         blockMask.SetActive(isBanned);

@@ -21,7 +21,7 @@ public class FriendsPage : MonoBehaviour
 
     public void Initialize()
     {
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
     }
 
     public void RefreshFriends()

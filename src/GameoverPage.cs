@@ -18,9 +18,9 @@ public class GameoverPage : MonoBehaviour
 
     public void Initialize()
     {
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        room = RenraRel.ServiceLocator.GetInstance().room;
-        serverEventHandler = RenraRel.ServiceLocator.GetInstance().serverEventHandler;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        room = UBuild.ServiceLocator.GetInstance().room;
+        serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
         serverEventHandler.onRoomFightFinished += OnGameover;
         serverEventHandler.onFightCanceled += OnFightCanceled;
     }

@@ -12,8 +12,8 @@ public class GuestPage : MonoBehaviour
     ServerRequestManager serverRequestManager;
     public void Initialize()
     {
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
     }
 
     public void TrySignUpGuest()
@@ -41,6 +41,6 @@ public class GuestPage : MonoBehaviour
         UserInfoFromJson rootObject = JsonUtility.FromJson<UserInfoFromJson>(response.DataAsText);
         user.SetUserInfo(rootObject);
         // AfterLogin runs only once the user info is set.
-        RenraRel.ServiceLocator.GetInstance().AfterLogin();
+        UBuild.ServiceLocator.GetInstance().AfterLogin();
     }
 }

@@ -14,7 +14,7 @@ public class LeagueImage : MonoBehaviour
 
     public void Initialize()
     {
-        user = RenraRel.ServiceLocator.GetInstance().user;
+        user = UBuild.ServiceLocator.GetInstance().user;
         Refresh();
     }
 
@@ -29,13 +29,13 @@ public class LeagueImage : MonoBehaviour
     {
         // An id of 0 is shown as id 1.
         if (id == 0) id = 1;
-        if (typeOfImage == TypeOfImage.League) image.sprite = GetSpriteFrom(id, RenraRel.ServiceLocator.GetInstance().leagueSprites);
-        else image.sprite = GetSpriteFrom(id, RenraRel.ServiceLocator.GetInstance().tournamentSprites);
+        if (typeOfImage == TypeOfImage.League) image.sprite = GetSpriteFrom(id, UBuild.ServiceLocator.GetInstance().leagueSprites);
+        else image.sprite = GetSpriteFrom(id, UBuild.ServiceLocator.GetInstance().tournamentSprites);
     }
 
-    public Sprite GetSpriteFrom(int index, RenraRel.IndexedSprite[] sprites)
+    public Sprite GetSpriteFrom(int index, UBuild.IndexedSprite[] sprites)
     {
-        foreach (RenraRel.IndexedSprite sprite in sprites)
+        foreach (UBuild.IndexedSprite sprite in sprites)
         {
             if (sprite.index == index) return sprite.sprite;
         }

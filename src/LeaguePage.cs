@@ -29,9 +29,9 @@ public class LeaguePage : MonoBehaviour
 
     public void Initialize()
     {
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        betOverlay = RenraRel.ServiceLocator.GetInstance().betOverlay;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        betOverlay = UBuild.ServiceLocator.GetInstance().betOverlay;
     }
 
     public void Show()
@@ -57,7 +57,7 @@ public class LeaguePage : MonoBehaviour
         // and disables the fight button.
         if (league.status == 0)
         {
-            DateTime endTime = RenraRel.ServiceLocator.GetInstance().UnixToLocalTime((ulong)league.is_active_to_date);
+            DateTime endTime = UBuild.ServiceLocator.GetInstance().UnixToLocalTime((ulong)league.is_active_to_date);
 
             // Now minus the end time is negative while the league runs, so the parts are shown as
             // absolute values. For example, 2 days and 5 hours left gives -2d -5h, shown as 2д,

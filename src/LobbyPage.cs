@@ -37,12 +37,12 @@ public class LobbyPage : MonoBehaviour
     CategorySetPage categorySetPage;
     public void Initialize()
     {
-        ServerEventHandler serverEventHandler = RenraRel.ServiceLocator.GetInstance().serverEventHandler;
+        ServerEventHandler serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
         serverEventHandler.onRoomUserJoined += OnUserJoined;
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
-        room = RenraRel.ServiceLocator.GetInstance().room;
-        categorySetPage = RenraRel.ServiceLocator.GetInstance().categorySetPage;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
+        room = UBuild.ServiceLocator.GetInstance().room;
+        categorySetPage = UBuild.ServiceLocator.GetInstance().categorySetPage;
         // Fills in the full timer before any room is known. The countdown later replaces this
         // text.
         countdownText.text = $"Оппонент найден, игра начнётся через <color=#ffc122>{timer:0}</color> секунд";

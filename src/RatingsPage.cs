@@ -89,7 +89,7 @@ public class RatingsPage : MonoBehaviour {
         foreach (var user in json.result)
         {
             GameObject newUser = Instantiate(userPrefab, usersRoot);
-            newUser.GetComponent<FriendTemplate>().Initialize(user);
+            newUser.GetComponent<FriendTemplate>().Initialize(user, (int)User_SetUserConnection_ConnectionTypes.NONE);
             newUser.GetComponent<FriendTemplate>().isAlreadyFriend = false;
         }
     }
@@ -103,7 +103,7 @@ public class RatingsPage : MonoBehaviour {
         foreach (var user in json.result)
         {
             GameObject newUser = Instantiate(userPrefab, usersRoot);
-            newUser.GetComponent<FriendTemplate>().Initialize(user);
+            newUser.GetComponent<FriendTemplate>().Initialize((UserInfo)user, (int)User_SetUserConnection_ConnectionTypes.NONE);
             newUser.GetComponent<FriendTemplate>().isAlreadyFriend = false;
         }
     }

@@ -27,7 +27,7 @@ public class RegisterPage : MonoBehaviour
 
     public void TrySignUp()
     {
-        serverRequestManager.SignUp(OnSignUpFinished, playerName.text, email.text, password.text);
+        serverRequestManager.SignUp(OnSignUpFinished, playerName.text, email.text, password.text, (int)SignUp_ReferalTypes.EMAIL);
     }
 
     public void OnSignUpFinished(HTTPRequest request, HTTPResponse response)

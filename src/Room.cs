@@ -94,9 +94,7 @@ public class Room : MonoBehaviour
         };
         serverEventHandler.onRoomOverdue += json =>
         {
-            // Unlike the other handlers, this one also runs when info is null, so an overdue event
-            // resets the room even when no room is joined.
-            if (info != null && info.id != json.data.room_id) return;
+            if (info == null || info.id != json.data.room_id) return;
 
             ServiceLocator.GetInstance().ResetRoom();
             fastgamePageLayer.EnableLayer();

@@ -13,6 +13,7 @@ using Assets.Brareto.Scripts.DataTypes;
 /// </summary>
 public class ServerEventHandler : MonoBehaviour
 {
+    public string socketUrl = "ws://203.0.113.10:8485/socket.io/";
     private SocketManager socketManager;
 
     /// <summary>
@@ -47,7 +48,7 @@ public class ServerEventHandler : MonoBehaviour
 
     private void InitializeSocketIO()
     {
-        socketManager = new SocketManager(new Uri("ws://203.0.113.10:8485/socket.io/"));
+        socketManager = new SocketManager(new Uri(socketUrl));
         // Each server event name is bound to one handler. A name that does not match the server's
         // event string exactly is never delivered, and no error is logged for it.
         socketManager.Socket.On("fight-room:room-created", this.OnRoomCreated);
@@ -377,9 +378,6 @@ public class ServerEventHandler : MonoBehaviour
         public Message message;
     }
 
-    /// <summary>
-    /// The payload is parsed and checked for null, but no event is raised from this handler.
-    /// </summary>
     private void OnFightRequest(Socket socket, Packet packet, params object[] args)
     {
         var json = JsonUtility.FromJson<FightRequestJSON>(packet.RemoveEventName(true));
@@ -388,5 +386,7 @@ public class ServerEventHandler : MonoBehaviour
             Debug.LogWarningFormat("Invalid incoming data after fight request");
             return;
         }
+
+        if (onFightRequest != null) onFightRequest(json);
     }
 }

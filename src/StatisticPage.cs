@@ -10,8 +10,8 @@ public class StatisticPage : MonoBehaviour {
     private ServerRequestManager serverRequestManager;
 
     public void Initialize() {
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
     }
 
     public void ShowStatistic(int userId) {

@@ -19,7 +19,7 @@ public class StatisticTemplate : MonoBehaviour {
         if (isPercentValue) {
             valueBarGameobj.SetActive(true);
             valueText.text = data.statistic_value + "%";
-            valueBar.fillAmount = (float) (data.statistic_value / 100);
+            valueBar.fillAmount = data.statistic_value / 100f;
         }
         else {
             valueBarGameobj.SetActive(false);

@@ -10,8 +10,8 @@ public class SubcategoryElement : MonoBehaviour {
     private CategorySetPage categorySetPage;
 
     public void Initialize (Subcategory data) {
-        categorySetPage = RenraRel.ServiceLocator.GetInstance().categorySetPage;
-        room = RenraRel.ServiceLocator.GetInstance().room;
+        categorySetPage = UBuild.ServiceLocator.GetInstance().categorySetPage;
+        room = UBuild.ServiceLocator.GetInstance().room;
         topicName.text = data.topic_name;
         this.data = data;
     }

@@ -7,6 +7,7 @@ using Assets.Brareto.Scripts.DataTypes;
 
 public class TestGetRooms : MonoBehaviour {
 
+    public string baseUrl = "http://203.0.113.10:8485";
     private HTTPRequest getRoomsRequest;
     public RoomInfoArrayJSON data;
 
@@ -15,7 +16,7 @@ public class TestGetRooms : MonoBehaviour {
     }
 
     public void FindAndInitAwailableRooms() {
-        getRoomsRequest = new HTTPRequest(new Uri("http://203.0.113.10:8485/fight/find-rooms/1"), 
+        getRoomsRequest = new HTTPRequest(new Uri(baseUrl + "/fight/find-rooms/1"), 
         HTTPMethods.Post, InstantiateRoomArray);
         getRoomsRequest.AddField("uid", 1.ToString());
         getRoomsRequest.Credentials = new Credentials("LOGIN_PLACEHOLDER", "PASSWORD_PLACEHOLDER");

@@ -13,9 +13,9 @@ public class TopMenu : MonoBehaviour {
     private User user;
 
     public void Initialize() {
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
-        serverEventHandler = RenraRel.ServiceLocator.GetInstance().serverEventHandler;
-        user = RenraRel.ServiceLocator.GetInstance().user;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
+        serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
+        user = UBuild.ServiceLocator.GetInstance().user;
         serverEventHandler.onUserChangeBalance += UpdateMoneyAmount;
     }
 

@@ -33,12 +33,12 @@ public class TournamentPage : MonoBehaviour
     private Room room;
     private TournamentListData[] tournaments;
     public void Initialize() {
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
-        fastgamePage = RenraRel.ServiceLocator.GetInstance().fastgamePage;
-        user = RenraRel.ServiceLocator.GetInstance().user;
-        room = RenraRel.ServiceLocator.GetInstance().room;
-        serverEventHandler = RenraRel.ServiceLocator.GetInstance().serverEventHandler;
-        newGamePage = RenraRel.ServiceLocator.GetInstance().newGamePage;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
+        fastgamePage = UBuild.ServiceLocator.GetInstance().fastgamePage;
+        user = UBuild.ServiceLocator.GetInstance().user;
+        room = UBuild.ServiceLocator.GetInstance().room;
+        serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
+        newGamePage = UBuild.ServiceLocator.GetInstance().newGamePage;
         serverEventHandler.onRoomCreated += AddRoom;
         serverEventHandler.onRoomUserJoined += json => RefreshRooms();
         serverEventHandler.onFightCanceled += data => RefreshRooms();
@@ -59,7 +59,7 @@ public class TournamentPage : MonoBehaviour
         Debug.Log("Show tournaments users info result: " + response.DataAsText);
         
         TournamentData data = JsonUtility.FromJson<TournamentJSON>(response.DataAsText).result;
-        DateTime globalTime = RenraRel.ServiceLocator.GetInstance().UnixToLocalTime((ulong) data.finished_at);
+        DateTime globalTime = UBuild.ServiceLocator.GetInstance().UnixToLocalTime((ulong) data.finished_at);
         TimeSpan globalDif = DateTime.Now - globalTime;
 
         ShowTournament(data.TournamentType.tournament_type, globalDif, data.deposit_amount);
@@ -102,7 +102,7 @@ public class TournamentPage : MonoBehaviour
         Debug.Log("Show tournament users result: " + response.DataAsText);
         TournamentData data = JsonUtility.FromJson<TournamentJSON>(response.DataAsText).result;
         tournamentData = JsonUtility.FromJson<TournamentJSON>(response.DataAsText);
-        foreach (TournamentUser item in data.TournamentUsers) {
+        foreach (var item in data.TournamentUsers) {
             Instantiate(friendsPrefab, usersRoot.transform).GetComponent<FriendTemplate>().Initialize(item.User, 0);
         }
     }
@@ -121,10 +121,10 @@ public class TournamentPage : MonoBehaviour
         int enterCost;
 
         if (isTournamentStarted) {
-            DateTime globalTime = RenraRel.ServiceLocator.GetInstance().UnixToLocalTime((ulong) data.finished_at);
+            DateTime globalTime = UBuild.ServiceLocator.GetInstance().UnixToLocalTime((ulong) data.finished_at);
             tournamentEnd = DateTime.Now - globalTime;
         } else {
-            DateTime globalTime = RenraRel.ServiceLocator.GetInstance().UnixToLocalTime((ulong) data.started_at);
+            DateTime globalTime = UBuild.ServiceLocator.GetInstance().UnixToLocalTime((ulong) data.started_at);
             tournamentStart = DateTime.Now - globalTime;
         }
         enterCost = data.TournamentBids[user.League.id].bid_amount;
@@ -245,6 +245,6 @@ public class TournamentPage : MonoBehaviour
         lobbyLayer.EnableLayer();
         opponentAvatar.EnableCountdown();
         serverRequestManager.Game_RoomCreate(newGamePage.CreateLobby, user.uid, 0, 3, 0, tournamentData.result.id, 1,
-        Mathf.RoundToInt(bidAmountForNewRoom.value * 10));
+        Mathf.RoundToInt(bidAmountForNewRoom.value * 10), 0, 0, new int[] { });
     }
 }

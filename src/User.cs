@@ -33,11 +33,11 @@ public class User : MonoBehaviour {
     public UserInfo userInfo;
 
     public void Initialize() {
-        profile = RenraRel.ServiceLocator.GetInstance().profile;
-        sidebar = RenraRel.ServiceLocator.GetInstance().sidebar;
-        topMenu = RenraRel.ServiceLocator.GetInstance().topMenu;
-        serverRequestManager = RenraRel.ServiceLocator.GetInstance().serverRequestManager;
-        login = RenraRel.ServiceLocator.GetInstance().login;
+        profile = UBuild.ServiceLocator.GetInstance().profile;
+        sidebar = UBuild.ServiceLocator.GetInstance().sidebar;
+        topMenu = UBuild.ServiceLocator.GetInstance().topMenu;
+        serverRequestManager = UBuild.ServiceLocator.GetInstance().serverRequestManager;
+        login = UBuild.ServiceLocator.GetInstance().login;
     }
 
     public void SetUserInfo(UserInfoFromJson userInfo) {

@@ -9,8 +9,7 @@ namespace Assets.Brareto.Scripts
     /// comission_out and Participaint. Renaming a field stops it from being filled and leaves it at
     /// its default.
     /// </summary>
-    [Serializable]
-    public class DataTypes
+    namespace DataTypes
     {
         [Serializable]
         public class RoomInfo
