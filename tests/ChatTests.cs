@@ -15,11 +15,9 @@ namespace Tests
         public void RoomChatShowsBothPlayersOnTheirSides()
         {
             using var g = new Game();
-            Peer boris = Peer.SignUp(g, "Борис");
-            int room = boris.CreateRoom(50);
             g.SignUp("Анна Петрова");
-            g.Until(() => g.L.fastgamePage.roomTemplateRoot.childCount > 0);
-            g.Do("tap RoomTemplate[0].OnPointerClick");
+            Peer boris = Peer.SignUp(g, "Борис");
+            int room = g.JoinRoomOf(boris);
             g.Until(() => g.L.room.conversationId > 0);
             g.Do("type ChatPanel[0].textField Привет", "tap ChatPanel[0].SendMessageGame");
             boris.Post($"/chat/add-message/{g.L.room.conversationId}", "user_id", boris.Uid, "message", "Здравствуй", "type", 1, "room_id", room);

@@ -59,11 +59,8 @@ namespace Tests
         public void JoiningAGameShowsBothPlayersAndCountsDown()
         {
             using var g = new Game();
-            Peer boris = Peer.SignUp(g, "Борис");
-            int room = boris.CreateRoom(50);
             g.SignUp("Анна Петрова");
-            g.Until(() => Room(g, room) != null);
-            g.Do("tap RoomTemplate[0].OnPointerClick");
+            g.JoinRoomOf(Peer.SignUp(g, "Борис"));
             g.Until(() => g.Layer == Layer.Lobby && g.L.lobbyPage.countdown.activeSelf);
             Assert.Equal(("Анна Петрова", "Борис", "100"), (g.L.lobbyPage.player.playerName.text, g.L.lobbyPage.opponent.playerName.text, g.L.lobbyPage.bankAmount.text));
             Assert.False(g.L.room.isMyRoom);
@@ -128,12 +125,9 @@ namespace Tests
         public void RoundResultsShowTheCellsAndScoreThenTheChooserGetsTheCategories()
         {
             using var g = new Game();
-            Peer boris = Peer.SignUp(g, "Борис");
-            int room = boris.CreateRoom(50);
             g.SignUp("Анна Петрова");
-            g.Until(() => Room(g, room) != null);
-            g.Do("tap RoomTemplate[0].OnPointerClick");
-            g.Until(() => g.L.room.info != null);
+            Peer boris = Peer.SignUp(g, "Борис");
+            int room = g.JoinRoomOf(boris);
             boris.ChooseTopic(room);
             g.WaitForQuestions();
             g.Answer(true);

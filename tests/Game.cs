@@ -99,6 +99,16 @@ namespace Tests
             return new Peer(Address, User.uid, name, email);
         }
 
+        /// <summary>The peer opens a game with a bid of 50 TS and the player joins it from the games list.</summary>
+        public int JoinRoomOf(Peer peer)
+        {
+            int room = peer.CreateRoom(50);
+            Until(() => L.fastgamePage.roomTemplateRoot.childCount > 0);
+            Do("tap RoomTemplate[0].OnPointerClick");
+            Until(() => L.room.info != null);
+            return room;
+        }
+
         /// <summary>Opens a game with a bid of 50 TS that the peer joins; the player waits in the topic choice.</summary>
         public int OpenFightWith(Peer peer)
         {

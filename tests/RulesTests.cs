@@ -164,11 +164,8 @@ namespace Tests
         public void ThePlayerWhoDoesNotChooseGetsNoCategories()
         {
             using var g = new Game();
-            Peer boris = Peer.SignUp(g, "Борис");
-            int room = boris.CreateRoom(50);
             g.SignUp("Анна Петрова");
-            g.Until(() => g.L.fastgamePage.roomTemplateRoot.childCount > 0);
-            g.Do("tap RoomTemplate[0].OnPointerClick");
+            int room = g.JoinRoomOf(Peer.SignUp(g, "Борис"));
             g.Until(() => g.Layer == Layer.CategorySet);
             g.L.serverRequestManager.Game_SelectTopic(g.L.categorySetPage.StartSelectTopic, room, g.User.uid);
             g.Wait(0.5f);
@@ -192,11 +189,9 @@ namespace Tests
         public void MessagesOfAnotherRoomOrConversationAreNotShown()
         {
             using var g = new Game();
+            g.SignUp("Анна Петрова");
             Peer boris = Peer.SignUp(g, "Борис"), vera = Peer.SignUp(g, "Вера");
-            int room = boris.CreateRoom(50);
-            Peer anna = g.SignUp("Анна Петрова");
-            g.Until(() => g.L.fastgamePage.roomTemplateRoot.childCount > 0);
-            g.Do("tap RoomTemplate[0].OnPointerClick");
+            int room = g.JoinRoomOf(boris);
             g.Until(() => g.L.room.conversationId > 0);
             int other = (int)vera.Post("/chat/add-conversation", "user_id", vera.Uid, "receiver_user_id", boris.Uid)["result"]["conversation"]["id"];
             vera.Post($"/chat/add-message/{other}", "user_id", vera.Uid, "message", "Чужое", "type", 1, "room_id", room + 100);

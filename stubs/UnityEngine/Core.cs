@@ -16,7 +16,6 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message));
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
         private static string Text(object message) => message == null ? "Null" : message.ToString();
     }
@@ -44,7 +43,6 @@ namespace UnityEngine
         /// <summary>Sum of deltaTime since Engine.Start.</summary>
         public static float time { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount => Engine.frameCount;
 
         internal static void Reset() { deltaTime = 0; time = 0; timeScale = 1f; }
         internal static void Advance(float realSeconds) { deltaTime = realSeconds * timeScale; time += deltaTime; }
@@ -116,9 +114,7 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
         public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, settings);
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) =>
-            obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+        public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Formatting.None, settings);
 
         private sealed class FieldsOnly : DefaultContractResolver
         {
@@ -149,12 +145,6 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-        public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
-        public static Color clear => new Color(0, 0, 0, 0);
-        public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
 
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);

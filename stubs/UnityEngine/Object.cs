@@ -171,7 +171,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabledValue && go != null && go.liveActive;
     }
 
     /// <summary>Base of the game's scripts. Messages (Awake, Start, Update...) are found by name.</summary>

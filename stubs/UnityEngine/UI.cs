@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private Color m_Color = new Color(1, 1, 1);
         public Color color { get => m_Color; set => m_Color = value; }
     }
 
