@@ -214,7 +214,7 @@ namespace Host
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (field.GetValue(component) is not null and not string) continue;
+                    if (field.GetValue(component) != null) continue;
                     object value = Reference(component.gameObject, field);
                     if (value != null) field.SetValue(component, value);
                 }
