@@ -169,6 +169,13 @@ namespace Tests
             return peer;
         }
 
+        /// <summary>Opens the friends list and waits for its rows.</summary>
+        public void OpenFriends(int rows)
+        {
+            Do("tap SideMenuPageButton[2].EnableLayerWithFastgameCheck Friends", "tap FriendsPage.RefreshFriends");
+            Until(() => L.friendsPage.friendsRoot.childCount == rows);
+        }
+
         public T Component<T>() where T : Component => Engine.Objects.Select(o => o.GetComponent<T>()).First(c => c != null);
 
         public T[] Entries<T>(Transform root) where T : Component =>
@@ -232,6 +239,9 @@ namespace Tests
                 .Select(i => new System.Collections.Generic.KeyValuePair<string, string>(fields[2 * i].ToString(), fields[2 * i + 1].ToString())));
             return JsonNode.Parse(client.PostAsync(address + path, form).Result.Content.ReadAsStringAsync().Result);
         }
+
+        /// <summary>Makes the other player this one's friend (type 0) or blocked (type 1).</summary>
+        public void Connect(Peer other, int type) => Post($"/users/set-user-connection/{Uid}", "type", type, "connected_user_id", other.Uid);
 
         public void Join(int room) => Post($"/fight/join/{room}", "rid", room, "user_id", Uid);
 

@@ -224,9 +224,8 @@ namespace Tests
             using var g = new Game();
             Peer anna = g.SignUp("Анна Петрова");
             Peer boris = Peer.SignUp(g, "Борис");
-            anna.Post($"/users/set-user-connection/{anna.Uid}", "type", 0, "connected_user_id", boris.Uid);
-            g.Do("tap SideMenuPageButton[2].EnableLayerWithFastgameCheck Friends", "tap FriendsPage.RefreshFriends");
-            g.Until(() => g.L.friendsPage.friendsRoot.childCount == 1);
+            anna.Connect(boris, 0);
+            g.OpenFriends(1);
             g.Do("tap FriendsPage.OnFindFriend", "type FriendsPage.friendNameInput Никого", "tap FriendsPage.OnFindFriend");
             g.Wait(0.5f);
             Assert.Equal("Борис", g.Entries<FriendTemplate>(g.L.friendsPage.friendsRoot).Single().friendName.text);

@@ -16,10 +16,9 @@ namespace Tests
             Peer anna = g.SignUp("Анна Петрова");
             Peer boris = Peer.SignUp(g, "Борис");
             Peer vera = Peer.SignUp(g, "Вера");
-            anna.Post($"/users/set-user-connection/{anna.Uid}", "type", 0, "connected_user_id", boris.Uid);
-            anna.Post($"/users/set-user-connection/{anna.Uid}", "type", 1, "connected_user_id", vera.Uid);
-            g.Do("tap SideMenuPageButton[2].EnableLayerWithFastgameCheck Friends", "tap FriendsPage.RefreshFriends");
-            g.Until(() => Rows(g).Length == 2);
+            anna.Connect(boris, 0);
+            anna.Connect(vera, 1);
+            g.OpenFriends(2);
             Assert.False(Rows(g).Single(r => r.friendName.text == "Борис").blockMask.activeSelf);
             Assert.True(Rows(g).Single(r => r.friendName.text == "Вера").blockMask.activeSelf);
 
@@ -33,9 +32,8 @@ namespace Tests
             using var g = new Game();
             Peer anna = g.SignUp("Анна Петрова");
             Peer boris = Peer.SignUp(g, "Борис");
-            anna.Post($"/users/set-user-connection/{anna.Uid}", "type", 0, "connected_user_id", boris.Uid);
-            g.Do("tap SideMenuPageButton[2].EnableLayerWithFastgameCheck Friends", "tap FriendsPage.RefreshFriends");
-            g.Until(() => Rows(g).Length == 1);
+            anna.Connect(boris, 0);
+            g.OpenFriends(1);
             g.Do("tap FriendTemplate[0].OnPointerClick");
             Assert.Equal((Layer.UserPage, "Борис", "1000", "Бронзовая лига"), (g.Layer, g.L.userPage.userName.text, g.L.userPage.rating.text, g.L.userPage.league.text));
             Assert.Equal((false, true), (g.L.userPage.addFriendButton.activeSelf, g.L.userPage.removeFriendButton.activeSelf));
