@@ -83,9 +83,9 @@ namespace Host
             l.facebookShare = services.AddComponent<FacebookShare>();
             services.AddComponent<FacebookInviteToApp>();
 
-            // Battle header of the round layer: avatars and the six result indicators of each side.
+            // Battle header over the layers: the lobby's and the round's avatars, and the six result indicators of each side.
             GameObject round = LayerObject(Layer.Round);
-            l.playerAvatars = Part<PlayerAvatarsMenu>(round);
+            l.playerAvatars = Part<PlayerAvatarsMenu>(Root);
             l.playerAvatars.resultPlayerIndicators = Indicators(l.playerAvatars.gameObject, "playerResults");
             l.playerAvatars.resultOpponentIndicators = Indicators(l.playerAvatars.gameObject, "opponentResults");
             Fill(l.playerAvatars);
@@ -127,6 +127,8 @@ namespace Host
             BetSlider(l.newGamePage.betSlider);
             l.lobbyPage = Part<LobbyPage>(LayerObject(Layer.Lobby), page =>
             {
+                page.player = l.playerAvatars.playerAvatar;
+                page.opponent = l.opponentAvatar;
                 page.timer = 6;
                 page.countdownText = Child(page.countdown = Child(page.gameObject, "countdown"), "countdownText").AddComponent<Text>();
             });
@@ -155,10 +157,12 @@ namespace Host
             l.chatPage = Part<ChatPage>(LayerObject(Layer.Chat), page => page.chatPanel = Part<ChatPanel>(page.gameObject, panel => panel.isPrivateChat = true));
             l.ratingsPage = Part<RatingsPage>(LayerObject(Layer.Ratings), page => page.ratingsDiapasonHighlights =
                 new[] { "0_50", "50_100", "100_150" }.Select(name => Child(page.gameObject, "highlight" + name)).ToArray());
+            foreach (GameObject highlight in l.ratingsPage.ratingsDiapasonHighlights) highlight.SetActive(highlight.name == "highlight50_100");
             l.leaguePage = Part<LeaguePage>(LayerObject(Layer.League));
             l.tournamentPage = Part<TournamentPage>(LayerObject(Layer.Tournament), page =>
             {
                 page.minMaxSlider = Filter(page.gameObject);
+                page.enterToTournamentText = Child(page.enterToTournament = Child(page.gameObject, "enterToTournament"), "enterToTournamentText").AddComponent<Text>();
                 page.opponentAvatar = l.opponentAvatar;
                 page.tournamentImage = Part<LeagueImage>(page.gameObject, image => image.typeOfImage = LeagueImage.TypeOfImage.Tournament);
             });

@@ -22,7 +22,7 @@ public class LeagueImage : MonoBehaviour
     {
         // A player with no tournament entry keeps the current sprite.
         if (typeOfImage == TypeOfImage.Tournament && user.userInfo.TournamentUsers.Length < 1) return;
-        Refresh(typeOfImage == TypeOfImage.League ? user.userInfo.League.id : user.userInfo.TournamentUsers[0].id);
+        Refresh(typeOfImage == TypeOfImage.League ? user.userInfo.League.id : user.userInfo.TournamentUsers[0].tournament_id);
     }
 
     public void Refresh(int id)

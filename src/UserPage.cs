@@ -12,6 +12,7 @@ public class UserPage : MonoBehaviour
     public Text rating;
     public Text league;
     public AvatarImage avatarImage;
+    public Texture2D vopros;
 
     public GameObject addFriendButton;
     public GameObject removeFriendButton;
@@ -29,7 +30,8 @@ public class UserPage : MonoBehaviour
         userName.text = info.name;
         rating.text = info.game_rate.ToString();
         league.text = ServiceLocator.GetInstance().leagueNames[info.league_id];
-        avatarImage.Show(info.profile_img, info.id);
+        if (!string.IsNullOrEmpty(info.profile_img)) avatarImage.Show(info.profile_img, info.id);
+        else avatarImage.image.texture = vopros;
         SetButtons(isAlreadyFriend, isBanned);
     }
 

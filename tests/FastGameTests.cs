@@ -107,6 +107,8 @@ namespace Tests
             Assert.Equal("Раунд 1", g.L.roundPage.roundNumber.text);
             Assert.Equal(g.L.roundPage.flow[0].Question.question_text, g.L.roundPage.question.text);
             Assert.Equal(g.L.roundPage.flow[0].Question.Answers[3].answer_text, g.L.roundPage.answer4.text);
+            Assert.Equal(("Анна Петрова", "Борис"), (g.L.playerAvatars.playerAvatar.playerName.text, g.L.playerAvatars.opponentAvatar.playerName.text));
+            Assert.True(g.L.playerAvatars.opponentAvatar.playerName.gameObject.activeInHierarchy);
             g.Wait(1.2f);
             Assert.True(int.Parse(g.L.roundPage.timerText.text) < 30);
 

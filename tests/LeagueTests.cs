@@ -33,7 +33,9 @@ namespace Tests
         public void TournamentIsEnteredForItsCostAndListsItsRooms()
         {
             using var g = new Game();
-            g.SignUp("Анна Петрова");
+            Peer boris = Peer.SignUp(g, "Борис");
+            boris.Post("/tournament/enter-tournament/2", "user_id", boris.Uid);
+            Peer anna = g.SignUp("Анна Петрова");
             g.Do("tap SideMenuPageButton[6].EnableLayerWithFastgameCheck Tournament", "tap TournamentPage.Show");
             g.Until(() => g.L.tournamentPage.enterToTournamentText.text.Contains("TS"));
             Assert.True(g.L.tournamentPage.enterToTournament.activeSelf);
@@ -44,14 +46,17 @@ namespace Tests
             Assert.Equal("Всего 1 участник, вы входите в 100% лучших", g.L.tournamentPage.usersCountInfo.text);
             Assert.Contains("Нынешний банк", g.L.tournamentPage.tournamentTimer.text);
             Assert.NotEqual("1000", g.L.topMenu.money.text);
+            Assert.False(g.L.tournamentPage.enterToTournamentText.gameObject.activeInHierarchy);
 
-            Peer boris = Peer.SignUp(g, "Борис");
             int room = boris.CreateRoom(50, type: 3);
             g.Until(() => g.Entries<RoomTemplate>(g.L.tournamentPage.roomsRoot).Any(r => r.roomId == room));
             g.Do("type MinMax.min 60");
             Assert.Empty(g.Entries<RoomTemplate>(g.L.tournamentPage.roomsRoot));
             g.Do("tap TournamentPage.OnCreateRoomClick");
             g.Until(() => g.Layer == Layer.Lobby && g.L.room.info?.fight_type == 3);
+            g.Start();
+            g.Do($"type Login.email {anna.Email}", "type Login.password secret", "tap Login.TryLogin");
+            g.Until(() => g.L.tournamentPage.tournamentImage.image.sprite?.name == "tournament1");
         }
     }
 }

@@ -37,6 +37,7 @@ namespace Tests
             g.Do("tap FriendTemplate[0].OnPointerClick");
             Assert.Equal((Layer.UserPage, "Борис", "1000", "Бронзовая лига"), (g.Layer, g.L.userPage.userName.text, g.L.userPage.rating.text, g.L.userPage.league.text));
             Assert.Equal((false, true), (g.L.userPage.addFriendButton.activeSelf, g.L.userPage.removeFriendButton.activeSelf));
+            Assert.Same(g.L.userPage.vopros, g.L.userPage.avatarImage.image.texture);
 
             int Connection() => anna.Get($"/users/get-user-connections/{anna.Uid}/0")["result"].AsArray()
                 .Where(c => (int)c["connected_user_id"] == boris.Uid).Select(c => (int)c["connection_type"]).DefaultIfEmpty(-1).Single();
@@ -61,6 +62,8 @@ namespace Tests
             g.Do("tap UserPage.Challenge");
             g.Until(() => g.Layer == Layer.Lobby && g.L.room.info != null);
             Assert.Equal(boris.Uid, g.L.room.info.invited_user_id);
+            boris.Post($"/fight/play/{g.L.room.info.id}/cancel_room", "user_id", boris.Uid);
+            g.Until(() => g.Layer == Layer.Fastgame && g.L.room.info == null && g.L.topMenu.money.text == "1000");
         }
 
         [Fact]
@@ -69,7 +72,9 @@ namespace Tests
             using var g = new Game();
             g.SignUp("Анна Петрова");
             Peer.SignUp(g, "Борис");
-            g.Do("tap SideMenuPageButton[4].EnableLayerWithFastgameCheck Ratings", "tap RatingsPage.Show 0_50");
+            g.Do("tap SideMenuPageButton[4].EnableLayerWithFastgameCheck Ratings");
+            Assert.Equal(new[] { false, true, false }, g.L.ratingsPage.ratingsDiapasonHighlights.Select(h => h.activeSelf));
+            g.Do("tap RatingsPage.Show 0_50");
             g.Until(() => g.Entries<FriendTemplate>(g.L.ratingsPage.usersRoot).Length == 2);
             g.Do("tap RatingsPage.SetRateType_Winrate", "tap RatingsPage.Show 0_1");
             g.Until(() => g.Entries<FriendTemplate>(g.L.ratingsPage.usersRoot).Length == 1);

@@ -1,5 +1,6 @@
-// Stand-in for the quiz-duel game's server, which cannot be had here. It serves the HTTP routes and
-// pushes the Socket.IO events of shared/SERVER.md. State is kept in memory only, seeded at start
+// Stand-in for the quiz-duel game's server, which cannot be had here. It serves the HTTP routes that
+// src/ServerRequestManager.cs calls and pushes the Socket.IO events that src/ServerEventHandler.cs
+// listens to (see the README). State is kept in memory only, seeded at start
 // from seed.json beside this file (leagues, tournaments, currencies, categories with questions).
 // Usage: node server.js [port]   (default 8485, bound to 127.0.0.1)
 // Env: ROUND_DELAY_SECONDS (default 5), ROOM_OVERDUE_SECONDS (default 120); fractions allowed.
@@ -250,7 +251,6 @@ on('/users/sign-in', f => {
   return { uid: u.id };
 });
 on('/users/signup-social/:net', (f, [net]) => {
-  if (net !== 'fb' && net !== 'vk') fail(404, 'Неизвестная соцсеть');
   const key = net + '_token', token = String(f[key] || '');
   if (!token) fail(2, 'Не передан токен соцсети');
   let u = users.find(u => u[key] === token), created = !u;
@@ -424,17 +424,6 @@ on('/fight/play/:rid/set_answer', (f, [rid]) => {
   if (r.flows.filter(y => y.round_id === r.round.n).every(y => y.status)) finishRound(r);
   return flowOut(x);
 });
-on('/fight/play/:rid/finish_fight', (f, [rid]) => {
-  const r = room(rid);
-  if (f.user_id !== undefined) member(r, f.user_id);
-  if (r.status === 1) endFight(r);
-  else if (r.status === 0) {
-    clearTimeout(r.timer);
-    Object.assign(r, { status: 2, win_type: 1 });
-    refund(r);
-  }
-  return roomReply(r);
-});
 on('/fight/get-flows-info/:rid', (f, [rid]) => {
   const r = room(rid), uid = f.user_id !== undefined ? int(f.user_id) : null;
   return r.flows.filter(x => uid === null || x.user_id === uid).map(flowOut);
@@ -444,6 +433,11 @@ on('/fight/play/:rid/cancel_room', (f, [rid]) => {
   if (!uid || ![r.primary_user_id, r.slave_user_id, r.status === 0 && r.invited_user_id].includes(uid)) fail(4, 'Вы не участник этой игры');
   if (r.status > 1) fail(4, 'Игра в этой комнате уже закончилась');
   clearTimeout(r.timer);
+  // a waiting room that its invited player declines ends as an overdue one does
+  if (r.status === 0 && uid === r.invited_user_id) {
+    overdue(r);
+    return true;
+  }
   if (r.status === 1) {
     // the one who stays wins the bank; counted as a won game, the rating is left as it is
     const other = user(uid === r.primary_user_id ? r.slave_user_id : r.primary_user_id);
@@ -602,8 +596,6 @@ function parseBody(type, buf) {
   type = String(type || '');
   const b = /boundary=(?:"([^"]+)"|([^;\s]+))/i.exec(type);
   if (/multipart\/form-data/i.test(type) && b) return multipart(buf, b[1] || b[2]);
-  if (!buf.length) return { fields: {}, files: {} };
-  if (/application\/json/i.test(type)) return { fields: JSON.parse(buf.toString('utf8')), files: {} };
   return { fields: Object.fromEntries(new URLSearchParams(buf.toString('utf8'))), files: {} };
 }
 function send(res, status, body, type = 'application/json; charset=utf-8') {
@@ -616,8 +608,7 @@ const failure = (res, code, msg, status = 200) => send(res, status, { error_code
 
 function handle(req, res, buf) {
   const url = new URL(req.url, 'http://localhost');
-  let p;
-  try { p = decodeURIComponent(url.pathname); } catch { return failure(res, 400, 'Неверный адрес запроса', 400); }
+  const p = decodeURIComponent(url.pathname);
   if (p.startsWith('/uploads/')) {
     const data = files.get(p.slice(1));
     return data ? send(res, 200, data, 'image/jpeg') : failure(res, 404, 'Файл не найден', 404);
@@ -627,7 +618,7 @@ function handle(req, res, buf) {
     if (!m) continue;
     try {
       const { fields, files: up } = parseBody(req.headers['content-type'], buf);
-      return reply(res, fn({ ...Object.fromEntries(url.searchParams), ...fields }, m.slice(1), up));
+      return reply(res, fn(fields, m.slice(1), up));
     } catch (e) {
       if (e instanceof ApiError) return failure(res, e.code, e.message);
       console.error(e);
@@ -639,10 +630,9 @@ function handle(req, res, buf) {
 
 const server = http.createServer((req, res) => {
   const chunks = [];
-  let size = 0;
-  req.on('data', c => { size += c.length; if (size <= 32 * 1024 * 1024) chunks.push(c); });
-  req.on('end', () => (size > 32 * 1024 * 1024 ? failure(res, 413, 'Слишком большой запрос', 413) : handle(req, res, Buffer.concat(chunks))));
+  req.on('data', c => chunks.push(c));
+  req.on('end', () => handle(req, res, Buffer.concat(chunks)));
 });
-io = new Server(server, { cors: { origin: '*' } });
+io = new Server(server);
 server.on('error', e => { console.error(e.message); process.exit(1); });
 server.listen(PORT, '127.0.0.1', () => console.log(`game server listening on http://127.0.0.1:${PORT}`));
