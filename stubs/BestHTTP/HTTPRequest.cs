@@ -14,9 +14,9 @@ namespace BestHTTP
 {
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
-    public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+    public enum HTTPMethods { Get, Post }
 
-    public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error }
+    public enum HTTPRequestStates { Queued, Processing, Finished, Error }
 
     public class HTTPRequest
     {
@@ -27,14 +27,13 @@ namespace BestHTTP
 
         public Uri Uri { get; }
         public HTTPMethods MethodType { get; }
-        public OnRequestFinishedDelegate Callback { get; set; }
+        public OnRequestFinishedDelegate Callback { get; }
         public Credentials Credentials { get; set; }
         public HTTPFormUsage FormUsage { get; set; }
         public bool UseStreaming { get; set; }
         public int StreamFragmentSize { get; set; } = 4 * 1024;
         public bool DisableCache { get; set; }
         public HTTPRequestStates State { get; private set; }
-        public HTTPResponse Response { get; private set; }
 
         public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
 
@@ -60,7 +59,7 @@ namespace BestHTTP
                 {
                     State = HTTPRequestStates.Processing;
                     using HttpResponseMessage message = await client.SendAsync(BuildMessage());
-                    response = new HTTPResponse((int)message.StatusCode, await message.Content.ReadAsByteArrayAsync());
+                    response = new HTTPResponse(await message.Content.ReadAsByteArrayAsync());
                     State = HTTPRequestStates.Finished;
                 }
                 catch (Exception e)
@@ -68,7 +67,6 @@ namespace BestHTTP
                     UnityEngine.Debug.LogWarning("Request to " + Uri + " failed: " + e.Message);
                     State = HTTPRequestStates.Error;
                 }
-                Response = response;
                 if (response == null || !UseStreaming)
                 {
                     Deliver(context, response, null, true);
@@ -134,15 +132,12 @@ namespace BestHTTP
     {
         private List<byte[]> fragments;
 
-        public int StatusCode { get; }
-        public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
         public byte[] Data { get; }
         public string DataAsText => Encoding.UTF8.GetString(Data);
         public bool IsStreamingFinished { get; private set; }
 
-        public HTTPResponse(int statusCode, byte[] data)
+        public HTTPResponse(byte[] data)
         {
-            StatusCode = statusCode;
             Data = data;
         }
 
@@ -164,7 +159,7 @@ namespace BestHTTP
 
 namespace BestHTTP.Forms
 {
-    public enum HTTPFormUsage { Automatic, UrlEncoded, Multipart }
+    public enum HTTPFormUsage { Automatic, Multipart }
 }
 
 namespace BestHTTP.Authentication

@@ -11,7 +11,7 @@ namespace BestHTTP.SocketIO
 {
     public class SocketManager
     {
-        public enum States { Initial, Opening, Open, Closed }
+        public enum States { Opening, Open, Closed }
 
         private readonly SocketIOClient.SocketIO client;
 
@@ -87,13 +87,12 @@ namespace BestHTTP.SocketIO
             Payload = payload;
         }
 
-        /// <summary>The payload without the event name; with removeArrayMarks also without the
-        /// surrounding brackets, so a single argument reads as its own JSON.</summary>
+        /// <summary>The payload without the event name and without the surrounding brackets, so a
+        /// single argument reads as its own JSON (the game always passes removeArrayMarks: true).</summary>
         public string RemoveEventName(bool removeArrayMarks)
         {
             using var document = System.Text.Json.JsonDocument.Parse(Payload);
-            string args = string.Join(",", document.RootElement.EnumerateArray().Skip(1).Select(e => e.GetRawText()));
-            return removeArrayMarks ? args : "[" + args + "]";
+            return string.Join(",", document.RootElement.EnumerateArray().Skip(1).Select(e => e.GetRawText()));
         }
     }
 }

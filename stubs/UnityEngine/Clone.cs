@@ -1,9 +1,7 @@
 // Part of the stand-in for the Unity engine: Object.Instantiate, cloning a prefab's hierarchy and its serialized fields.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -12,14 +10,7 @@ namespace UnityEngine
         internal static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                // Assets (Sprite, Texture2D...): a shallow copy.
-                var copy = (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-                return copy;
-            }
-
+            GameObject source = original as GameObject;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component from, Component to)>();
             GameObject clone = CloneTree(source, map, pairs);
@@ -41,7 +32,6 @@ namespace UnityEngine
                 if (c is Transform || c.destroyed) continue;
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.go = g;
-                if (c is Behaviour b) ((Behaviour)copy).enabledValue = b.enabledValue;
                 g.components.Add(copy);
                 map[c] = copy;
                 pairs.Add((c, copy));
@@ -91,16 +81,6 @@ namespace UnityEngine
                     return null;
                 case Object o:
                     return map.TryGetValue(o, out var counterpart) ? counterpart : o;
-                case UnityEventBase e:
-                    return e.CloneFor(target => target is Object to && map.TryGetValue(to, out var c) ? c : target);
-                case Array a:
-                    var array = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                    for (int i = 0; i < a.Length; i++) array.SetValue(CopyValue(a.GetValue(i), map), i);
-                    return array;
-                case IList list when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
-                    var newList = (IList)Activator.CreateInstance(value.GetType());
-                    foreach (var item in list) newList.Add(CopyValue(item, map));
-                    return newList;
                 default:
                     return value;
             }

@@ -22,12 +22,9 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public static int Min(int a, int b) => a < b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Abs(int value) => Math.Abs(value);
-        public static float Abs(float value) => Math.Abs(value);
         public static int RoundToInt(float f) => (int)Math.Round(f);   // halves to even, as Unity
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -89,7 +86,6 @@ namespace UnityEngine
             return values;
         }
 
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue)
         {
             lock (gate) return Values().TryGetValue(key, out var v) ? v : defaultValue;
@@ -113,7 +109,6 @@ namespace UnityEngine
         };
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, settings);
         public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Formatting.None, settings);
 
         private sealed class FieldsOnly : DefaultContractResolver
@@ -140,29 +135,15 @@ namespace UnityEngine
     [Serializable]
     public struct Color
     {
-        public float r, g, b, a;
-
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
-        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-        public override bool Equals(object other) => other is Color c && this == c;
-        public override int GetHashCode() => (r, g, b, a).GetHashCode();
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     /// <summary>Art is a blank placeholder; a sprite is just a named object.</summary>
     public class Sprite : Object
     {
-        public Sprite() { }
-        public Sprite(string name) { this.name = name; }
     }
 
     public class Texture : Object
     {
-        public int width, height;
     }
 
     public class Texture2D : Texture
@@ -170,7 +151,7 @@ namespace UnityEngine
         /// <summary>The bytes last given to LoadImage (nothing is decoded).</summary>
         public byte[] data;
 
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
 
         public bool LoadImage(byte[] bytes)
         {
@@ -195,8 +176,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     public class YieldInstruction { }

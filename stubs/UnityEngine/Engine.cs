@@ -15,7 +15,7 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        internal enum Message { Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy }
+        internal enum Message { Awake, OnEnable, Start, LateUpdate }
 
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Object> pendingDestroy = new List<Object>();
@@ -49,7 +49,7 @@ namespace UnityEngine
         /// <summary>Every live GameObject (roots and children) in creation order; a snapshot.</summary>
         public static IEnumerable<GameObject> Objects => objects.ToArray();
 
-        /// <summary>One frame: queued callbacks, Start, Update, coroutines, LateUpdate, end-of-frame coroutines, Destroys.</summary>
+        /// <summary>One frame: queued callbacks, Start, coroutines, LateUpdate, end-of-frame coroutines, Destroys.</summary>
         public static void Frame()
         {
             if (mainThread == null) throw new InvalidOperationException("Engine.Start has not been called.");
@@ -65,7 +65,6 @@ namespace UnityEngine
 
                 context.Drain();
                 ForEachBehaviour(mb => !mb.started, mb => { mb.started = true; Send(mb, Message.Start); });
-                ForEachBehaviour(mb => mb.started, mb => Send(mb, Message.Update));
                 RunCoroutines(endOfFrame: false);
                 ForEachBehaviour(mb => mb.started, mb => Send(mb, Message.LateUpdate));
                 inEndOfFrame = true;
@@ -105,7 +104,7 @@ namespace UnityEngine
             {
                 if (go.destroyed || !go.liveActive) continue;
                 foreach (var c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && !mb.destroyed && go.liveActive && mb.enabledValue && mb.awakened && filter(mb))
+                    if (c is MonoBehaviour mb && !mb.destroyed && go.liveActive && mb.awakened && filter(mb))
                         action(mb);
             }
         }
@@ -116,8 +115,7 @@ namespace UnityEngine
             if (method == null) return;
             try
             {
-                object result = method.Invoke(mb, null);
-                if (message == Message.Start && result is IEnumerator routine) mb.StartCoroutine(routine);
+                method.Invoke(mb, null);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
@@ -154,7 +152,7 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour mb)) return;
             if (!mb.awakened) { mb.awakened = true; Send(mb, Message.Awake); }
-            if (mb.enabledValue && !mb.enableCalled && mb.go.liveActive && !mb.destroyed)
+            if (!mb.enableCalled && mb.go.liveActive && !mb.destroyed)
             {
                 mb.enableCalled = true;
                 Send(mb, Message.OnEnable);
@@ -164,7 +162,7 @@ namespace UnityEngine
         private static void Deactivate(Component c)
         {
             if (!(c is MonoBehaviour mb)) return;
-            if (mb.enableCalled) { mb.enableCalled = false; Send(mb, Message.OnDisable); }
+            mb.enableCalled = false;
             StopCoroutines(mb);
         }
 
@@ -185,8 +183,6 @@ namespace UnityEngine
                 {
                     if (obj.destroyed) continue;
                     if (obj is GameObject go) DestroyGameObject(go);
-                    else if (obj is Component c) DestroyComponent(c);
-                    else obj.destroyed = true;
                 }
             }
         }
@@ -194,17 +190,13 @@ namespace UnityEngine
         private static void DestroyGameObject(GameObject go)
         {
             go.destroying = true;
-            Refresh(go);   // OnDisable for those that were active
+            Refresh(go);
             var subtree = new List<GameObject>();
             Collect(go, subtree);
             foreach (var g in subtree)
                 foreach (var c in g.components.ToArray())
                 {
-                    if (c is MonoBehaviour mb)
-                    {
-                        if (mb.awakened && !mb.destroyed) Send(mb, Message.OnDestroy);
-                        StopCoroutines(mb);
-                    }
+                    if (c is MonoBehaviour mb) StopCoroutines(mb);
                     c.destroyed = true;
                 }
             var parent = go.transform.parentT;
@@ -217,19 +209,6 @@ namespace UnityEngine
         {
             into.Add(go);
             foreach (var child in go.transform.children) Collect(child.go, into);
-        }
-
-        private static void DestroyComponent(Component c)
-        {
-            if (c is Transform) { Debug.LogError("Can't destroy Transform component. Destroy the GameObject instead."); return; }
-            if (c is MonoBehaviour mb)
-            {
-                if (mb.enableCalled) { mb.enableCalled = false; Send(mb, Message.OnDisable); }
-                if (mb.awakened) Send(mb, Message.OnDestroy);
-                StopCoroutines(mb);
-            }
-            c.go?.components.Remove(c);
-            c.destroyed = true;
         }
 
         // ---- coroutines ----
@@ -305,27 +284,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Post queues to the main thread; Send runs inline there, else posts and waits.</summary>
+        /// <summary>Post queues to the main thread.</summary>
         private sealed class MainThreadContext : SynchronizationContext
         {
             private readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
-            private readonly Thread thread = Thread.CurrentThread;
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Thread.CurrentThread == thread) { d(state); return; }
-                Exception error = null;
-                using (var done = new ManualResetEventSlim())
-                {
-                    Post(_ => { try { d(state); } catch (Exception e) { error = e; } finally { done.Set(); } }, null);
-                    done.Wait();
-                }
-                if (error != null) throw new TargetInvocationException(error);
-            }
-
-            public override SynchronizationContext CreateCopy() => this;
 
             internal void Drain()
             {

@@ -22,12 +22,9 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => $"{name} ({GetType().FullName})";
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Prefabs.Instantiate(original, parent);
 
         /// <summary>Removes the object at the end of the current frame (or of the next one, outside a frame).</summary>
@@ -46,7 +43,6 @@ namespace UnityEngine
         internal bool destroying;
         private readonly Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool live)
@@ -101,14 +97,6 @@ namespace UnityEngine
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-
-        public T[] GetComponents<T>()
-        {
-            var result = new List<T>();
-            foreach (var c in components)
-                if (!c.destroyed && c is T t) result.Add(t);
-            return result.ToArray();
-        }
     }
 
     public class Component : Object
@@ -117,11 +105,9 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
-        public override string name { get => go?.name; set { if (go != null) go.name = value; } }
+        public override string name => go?.name;
 
         public T GetComponent<T>() => go == null ? default : go.GetComponent<T>();
-        public Component GetComponent(Type type) => go?.GetComponent(type);
-        public T[] GetComponents<T>() => go == null ? new T[0] : go.GetComponents<T>();
     }
 
     /// <summary>Position in the hierarchy only; nothing is laid out.</summary>
@@ -130,7 +116,7 @@ namespace UnityEngine
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Transform parent { get => parentT; set => SetParent(value); }
+        public Transform parent => parentT;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
@@ -154,26 +140,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool enabledValue = true;
-
-        public bool enabled
-        {
-            get => enabledValue;
-            set
-            {
-                if (enabledValue == value) return;
-                enabledValue = value;
-                if (this is MonoBehaviour mb && go != null && go.liveActive && mb.awakened)
-                {
-                    if (value && !mb.enableCalled) { mb.enableCalled = true; Engine.Send(mb, Engine.Message.OnEnable); }
-                    else if (!value && mb.enableCalled) { mb.enableCalled = false; Engine.Send(mb, Engine.Message.OnDisable); }
-                }
-            }
-        }
-
     }
 
-    /// <summary>Base of the game's scripts. Messages (Awake, Start, Update...) are found by name.</summary>
+    /// <summary>Base of the game's scripts. Messages (Awake, OnEnable, Start, LateUpdate) are found by name.</summary>
     public class MonoBehaviour : Behaviour
     {
         internal bool awakened, enableCalled, started;
@@ -193,7 +162,5 @@ namespace UnityEngine
         {
             if (routine != null && ReferenceEquals(routine.owner, this)) Engine.StopCoroutine(routine);
         }
-
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 }

@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: UnityEngine.UI elements. They keep their values; nothing renders.
+// Part of the stand-in for the Unity engine: UnityEngine.UI elements. They keep the values the game reads; nothing renders.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -7,8 +7,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        [SerializeField] private Color m_Color = new Color(1, 1, 1);
-        public Color color { get => m_Color; set => m_Color = value; }
+        public Color color { set { } }
     }
 
     public class Text : Graphic
@@ -39,10 +38,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
     }
 
     public class InputField : Selectable
@@ -60,8 +55,8 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float minValue { get => m_MinValue; set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
+        public SliderEvent onValueChanged => m_OnValueChanged;
+        public float minValue { set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
         public float value { get => m_Value; set => Set(value); }
 
@@ -80,10 +75,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public string text { get; set; }
-            public Sprite image { get; set; }
+            public OptionData(string text) { }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
@@ -92,11 +84,8 @@ namespace UnityEngine.UI
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        /// <summary>If set, RefreshShownValue writes the selected option's text into it.</summary>
-        public Text captionText;
-
-        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
-        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public List<OptionData> options => m_Options;
+        public DropdownEvent onValueChanged => m_OnValueChanged;
 
         /// <summary>As Unity: no change without options or to the same index; else clamped and announced.</summary>
         public int value
@@ -106,7 +95,6 @@ namespace UnityEngine.UI
             {
                 if (value == m_Value || m_Options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-                RefreshShownValue();
                 m_OnValueChanged?.Invoke(m_Value);
             }
         }
@@ -115,13 +103,10 @@ namespace UnityEngine.UI
         {
             m_Options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
         public void RefreshShownValue()
         {
-            if (captionText != null)
-                captionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
         }
     }
 
