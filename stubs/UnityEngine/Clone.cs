@@ -73,17 +73,7 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
-        private static object CopyValue(object value, Dictionary<Object, Object> map)
-        {
-            switch (value)
-            {
-                case null:
-                    return null;
-                case Object o:
-                    return map.TryGetValue(o, out var counterpart) ? counterpart : o;
-                default:
-                    return value;
-            }
-        }
+        private static object CopyValue(object value, Dictionary<Object, Object> map) =>
+            value is Object o && map.TryGetValue(o, out var counterpart) ? counterpart : value;
     }
 }
