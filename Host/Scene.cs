@@ -88,7 +88,6 @@ namespace Host
             l.playerAvatars = Part<PlayerAvatarsMenu>(Root);
             l.playerAvatars.resultPlayerIndicators = Indicators(l.playerAvatars.gameObject, "playerResults");
             l.playerAvatars.resultOpponentIndicators = Indicators(l.playerAvatars.gameObject, "opponentResults");
-            Fill(l.playerAvatars);
             l.opponentAvatar = l.playerAvatars.opponentAvatar;
             l.room = services.AddComponent<Room>();
             l.room.playerResults = l.playerAvatars.resultPlayerIndicators[0].transform.parent;
