@@ -24,9 +24,9 @@ public class AvatarImage : MonoBehaviour {
 		if (string.IsNullOrEmpty (url)) return;
 
 		this.uid = uid;
-		// Keeps what follows the first '/', e.g. "a/b.png" gives "b.png"; with no slash the whole
+		// Keeps what follows the last '/', e.g. "a/b/c.png" gives "c.png"; with no slash the whole
 		// url is kept.
-		string lastPartOfUrl = url.Substring (url.IndexOf('/') + 1);
+		string lastPartOfUrl = url.Substring (url.LastIndexOf('/') + 1);
 		string avatarPath = Application.persistentDataPath + "/" + uid + "_avatar_" + lastPartOfUrl;
 		// Rejects names whose ".." segments resolve outside the data folder.
 		if (!IsInsideFolder (avatarPath, Application.persistentDataPath)) {
@@ -64,7 +64,8 @@ public class AvatarImage : MonoBehaviour {
 				ShowImage (filePath);
 			}
 		} catch (Exception) {
-			
+			// A retry writes the whole file anew, and a failed download leaves nothing in the cache.
+			File.Delete (filePath);
 			// Three retries (counter 0, 1, 2), then the vopros texture.
 			if (tryCounter <= 2) {
 				tryCounter++;

@@ -33,7 +33,7 @@ public class CategorySetPage : MonoBehaviour {
 	/// Events for other rooms, or after the fight finished, are ignored.
 	/// </summary>
 	public void OnNextRound(RoomNextRoundData data) {
-		if(data.room_id != room.info.id) {
+		if(room.info == null || data.room_id != room.info.id) {
 			return;
 		}
 		if(room.state == Room.State.FIGHT_FINISHED) {

@@ -30,7 +30,7 @@ public class EndOfRoundPage : MonoBehaviour {
 	/// Each finished round restarts the counter at timer and shows round current_round + 1.
 	/// </summary>
 	public void OnRoundFinished(RoomRoundFinishedData data) {
-		if(data.room_id != room.info.id) {
+		if(room.info == null || data.room_id != room.info.id) {
 			return;
 		}
 		Debug.Log("Hey! Round finished! Winner is: " + data.winner_id);

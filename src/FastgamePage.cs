@@ -65,9 +65,10 @@ public class FastgamePage : MonoBehaviour
         if (rootObject.result.room_info.invited_user_id > 0 && rootObject.result.room_info.invited_user_id == user.uid)
         {
             newRoom = Instantiate(invitedRoomTemplatePrefab, roomTemplateRoot);
-            // Accepting the prompt acts like clicking the new entry, so accept and join follow the
-            // same path.
-            yesNoOverlay.Show($"{rootObject.result.room_info.Owner.name} бросил вам вызов. Принять?", () => newRoom.GetComponent<RoomTemplate>().OnPointerClick(null), null, rootObject.result.room_info.id);
+            // Accepting the prompt acts like clicking the room's entry, so accept and join follow the
+            // same path. The entry is looked up on accept, since a refresh replaces the entries.
+            int roomId = rootObject.result.room_info.id;
+            yesNoOverlay.Show($"{rootObject.result.room_info.Owner.name} бросил вам вызов. Принять?", () => JoinListedRoom(roomId), null, roomId);
 
         }
         else if (rootObject.result.room_info.invited_user_id > 0 && rootObject.result.room_info.invited_user_id != user.uid)
@@ -76,6 +77,19 @@ public class FastgamePage : MonoBehaviour
         }
         else newRoom = Instantiate(roomTemplatePrefab, roomTemplateRoot);
         newRoom.GetComponent<RoomTemplate>().Initialize(rootObject.result.room_info);
+    }
+
+    void JoinListedRoom(int roomId)
+    {
+        foreach (Transform roomTransform in roomTemplateRoot)
+        {
+            RoomTemplate roomTemplate = roomTransform.GetComponent<RoomTemplate>();
+            if (roomTemplate.roomId == roomId)
+            {
+                roomTemplate.OnPointerClick(null);
+                return;
+            }
+        }
     }
 
     public void FindAndInitAwailableRooms()
@@ -94,6 +108,8 @@ public class FastgamePage : MonoBehaviour
             Debug.LogError(rootObject.error_msg);
             return;
         }
+        // Each response replaces the list, so two refreshes close together list each room once.
+        ClearRooms();
         foreach (RoomInfo room in rootObject.result) 
         {
             // The player's own rooms are left out of the list.

@@ -40,7 +40,7 @@ public class GameoverPage : MonoBehaviour
 
     public void OnGameover(FightFinishedData data)
     {
-        if (data.room_id != room.info.id) return;
+        if (room.info == null || data.room_id != room.info.id) return;
         rateDelta.transform.parent.parent.gameObject.SetActive(true);
         gameoverLayer.EnableLayer();
         int delta1;

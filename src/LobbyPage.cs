@@ -51,7 +51,7 @@ public class LobbyPage : MonoBehaviour
     public void OnUserJoined(ServerEventHandler.RoomUserJoinedJSON data)
     {
         // Only a join by someone else into the current room starts the countdown.
-        bool isMyRoom = room.info.id == data.data.room_id;
+        bool isMyRoom = room.info != null && room.info.id == data.data.room_id;
         bool isThatNotMe = user.uid != data.data.user_joined;
         if (isThatNotMe && isMyRoom)
         {
@@ -62,15 +62,14 @@ public class LobbyPage : MonoBehaviour
     public void WriteInfoIntoLobby(HTTPRequest request, HTTPResponse response)
     {
         RoomInfoJSON rootObject = JsonUtility.FromJson<RoomInfoJSON>(response.DataAsText);
-        // room.info and room.settings are overwritten before the error check.
-        room.info = rootObject.result.room_info;
-        room.settings = rootObject.result.settings;
         Debug.Log(response.DataAsText);
         if (rootObject.error_code != 0)
         {
             Debug.LogError(rootObject.error_msg);
             return;
         }
+        room.info = rootObject.result.room_info;
+        room.settings = rootObject.result.settings;
         room.depositAmount = rootObject.result.room_info.deposit_amount;
         // The player and opponent are assigned by comparing with the owner id, so the local player
         // always fills the left slot.
@@ -165,6 +164,7 @@ public class LobbyPage : MonoBehaviour
                 Debug.LogWarning("LobbyPage already in waiting state");
                 break;
             case LobbyState.Countdown:
+                StopAllCoroutines();
                 state = LobbyState.Waiting;
                 disableAllStateIndicators();
                 waiting.SetActive(true);
@@ -243,11 +243,12 @@ public class LobbyPage : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets the counter and leaves the lobby in the Disabled state. If the lobby is already
-    /// Disabled, only a warning is logged.
+    /// Stops the countdown, resets the counter and leaves the lobby in the Disabled state. If the
+    /// lobby is already Disabled, only a warning is logged.
     /// </summary>
     public void Reset()
     {
+        StopAllCoroutines();
         waitingCounter = timer;
         ToDisabledState();
     }

@@ -37,6 +37,11 @@ public class Login : MonoBehaviour
 
     public void OnLoginFinished(HTTPRequest request, HTTPResponse response)
     {
+        if (response == null)
+        {
+            notificationOverlay.Show("Нет связи с сервером!");
+            return;
+        }
         SignInResultJson json = JsonUtility.FromJson<SignInResultJson>(response.DataAsText);
         if(json.error_code != 0)
         {

@@ -27,7 +27,7 @@ public class MinMax : MonoBehaviour
         set
         {
             var val = Mathf.Min(value, _maximum - 0.1f);
-            dirtyFlag = val != _minimum;
+            dirtyFlag |= val != _minimum;
             _minimum = val;
         }
     }
@@ -37,7 +37,7 @@ public class MinMax : MonoBehaviour
         set
         {
             var val = Mathf.Max(value, _minimum + 0.1f);
-            dirtyFlag = val != _maximum;
+            dirtyFlag |= val != _maximum;
             _maximum = val;
         }
     }
@@ -58,13 +58,13 @@ public class MinMax : MonoBehaviour
     public float _minimum
     {
         get { return minimum; }
-        set { minimum = value * 10f; }
+        set { minimum = value; }
     }
 
     public float _maximum
     {
         get { return maximum; }
-        set { maximum = value * 10f; }
+        set { maximum = value; }
     }
 
     void OnValidate()
@@ -103,10 +103,10 @@ public class MinMax : MonoBehaviour
 
     void Slider_ValueChanged(float value)
     {
-        if (label == null) { return; }
-        if (string.IsNullOrEmpty(format)) { return; }
-
-        label.text = string.Format(format, MinValue, MaxValue);
+        if (label != null && !string.IsNullOrEmpty(format))
+        {
+            label.text = string.Format(format, MinValue, MaxValue);
+        }
         onValueChanged.Invoke();
     }
 }

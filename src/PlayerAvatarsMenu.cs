@@ -35,7 +35,7 @@ public class PlayerAvatarsMenu : MonoBehaviour
 
         serverEventHandler.onRoomUserJoined += (json) =>
         {
-            if (json.data.room_id == room.info.id)
+            if (room.info != null && json.data.room_id == room.info.id)
             {
                 opponentAvatar.DisableCountdown();
                 opponentAvatar.SetInfo(room.opponent.name, room.opponent.game_rate);
@@ -47,7 +47,7 @@ public class PlayerAvatarsMenu : MonoBehaviour
 
     public void IndicatorsSetActive_FromEvent(bool isActive, int roomId)
     {
-        if (roomId != room.info.id)
+        if (room.info == null || roomId != room.info.id)
             return;
         IndicatorsSetActive(isActive);
     }

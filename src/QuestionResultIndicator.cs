@@ -46,5 +46,6 @@ public class QuestionResultIndicator : MonoBehaviour
     public void Reset()
     {
         image.sprite = neutral;
+        isWin = false;
     }
 }

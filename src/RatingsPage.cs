@@ -83,6 +83,7 @@ public class RatingsPage : MonoBehaviour {
     private void OnGetRating(HTTPRequest request, HTTPResponse response)
     {
         var json = JsonUtility.FromJson<RatingJSON>(response.DataAsText);
+        Clear(usersRoot);
 
         if (json.result.Length == 0)
             return;
@@ -97,6 +98,7 @@ public class RatingsPage : MonoBehaviour {
     private void OnGetWinrate(HTTPRequest request, HTTPResponse response)
     {
         var json = JsonUtility.FromJson<WinRateJSON>(response.DataAsText);
+        Clear(usersRoot);
 
         if (json.result.Length == 0)
             return;

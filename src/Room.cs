@@ -61,13 +61,13 @@ public class Room : MonoBehaviour
         // drops events whose room_id is not this room's.
         serverEventHandler.onRoomFightFinished += data => 
         {
-            if (data.room_id != info.id)
+            if (info == null || data.room_id != info.id)
                 return;
             state = State.FIGHT_FINISHED;
         };
         serverEventHandler.onRoomRoundFinished += data => 
         {
-            if (data.room_id != info.id)
+            if (info == null || data.room_id != info.id)
                 return;
 
             // Order matters: the indicator states are copied into the current round's arrays
@@ -88,7 +88,7 @@ public class Room : MonoBehaviour
         };
         serverEventHandler.onRoomRoundStarted += json =>
         {
-            if (json.data.room_id != info.id)
+            if (info == null || json.data.room_id != info.id)
                 return;
             state = State.ROUND_PLAY;
         };

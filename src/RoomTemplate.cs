@@ -73,6 +73,12 @@ public class RoomTemplate : MonoBehaviour, IPointerClickHandler
 
     public void OnJoinRoom(HTTPRequest request, HTTPResponse response)
     {
+        RoomInfoJSON json = JsonUtility.FromJson<RoomInfoJSON>(response.DataAsText);
+        if (json.error_code != 0)
+        {
+            ServiceLocator.GetInstance().notificationOverlay.Show(json.error_msg);
+            return;
+        }
         lobbyLayer.EnableLayer();
         ServiceLocator.GetInstance().AfterJoinRoom();
 

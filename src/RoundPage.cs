@@ -50,7 +50,7 @@ public class RoundPage : MonoBehaviour
     public void StartNextRound(RoomNextRoundData data)
     {
         // Next-round events are ignored for other rooms and once the fight has finished.
-        if (data.room_id != room.info.id || room.state == Room.State.FIGHT_FINISHED)
+        if (room.info == null || data.room_id != room.info.id || room.state == Room.State.FIGHT_FINISHED)
             return;
 
         // Uses room.currentRound, which the round-finished handler in Room has already advanced.
@@ -88,7 +88,7 @@ public class RoundPage : MonoBehaviour
 
     private void GetAndWriteQuestions(ServerEventHandler.RoomRoundStartedJSON data)
     {
-        if (data.data.room_id != room.info.id)
+        if (room.info == null || data.data.room_id != room.info.id)
             return;
         serverRequestManager.GetQuestions(WriteFlowInfo, room.info.id, user.uid);
         roundNumber.text = string.Format("Раунд {0}", data.data.current_round);
@@ -108,6 +108,8 @@ public class RoundPage : MonoBehaviour
     private void StartGame()
     {
         timer = roundTime;
+        // The last round's countdown is stopped, so one countdown runs at a time.
+        StopAllCoroutines();
         // The coroutine only counts down and updates the display; reaching zero does not send an
         // answer or advance the question.
         StartCoroutine(TimerCorutine());

@@ -46,6 +46,14 @@ public class ServerEventHandler : MonoBehaviour
         InitializeSocketIO();
     }
 
+    /// <summary>
+    /// The connection and its handlers end with the component.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (socketManager != null) socketManager.Close();
+    }
+
     private void InitializeSocketIO()
     {
         socketManager = new SocketManager(new Uri(socketUrl));

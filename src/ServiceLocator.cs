@@ -83,8 +83,6 @@ namespace UBuild
             login.Initialize();
             registerPage.Initialize();
             guestPage.Initialize();
-            // The lists refresh on a join before the battle parts, whose join handlers throw while
-            // the player is in no room.
             fastgamePage.Initialize();
             tournamentPage.Initialize();
             room.Initialize();

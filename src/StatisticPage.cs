@@ -23,6 +23,7 @@ public class StatisticPage : MonoBehaviour {
     }
 
     private void OnGetStatistic(HTTPRequest request, HTTPResponse response) {
+        if (response == null) return;
         Debug.Log("GetStatistic reuslt: " + response.DataAsText);
 
         UserStatisticData[] statistic = JsonUtility.FromJson<UserStatisticJSON>(response.DataAsText).result;
@@ -33,6 +34,7 @@ public class StatisticPage : MonoBehaviour {
     }
     
     private void OnGetStatisticTopics(HTTPRequest request, HTTPResponse response) {
+        if (response == null) return;
         Debug.Log("GetStatisticTopics reuslt: " + response.DataAsText);
         UserStatisticTopicData[] statistic = JsonUtility.FromJson<UserStatisticTopicsJSON>(response.DataAsText).result;
         

@@ -24,6 +24,7 @@ public class TestGetRooms : MonoBehaviour {
     }
 
     public void InstantiateRoomArray(HTTPRequest request, HTTPResponse response) {
+        if (response == null) return;
         data = JsonUtility.FromJson<RoomInfoArrayJSON>(response.DataAsText);
         Debug.Log(response.DataAsText);
         Debug.Log(JsonUtility.ToJson(new RoomInfoArrayJSON()));

@@ -78,7 +78,7 @@ public class TournamentPage : MonoBehaviour
 
     public void ShowTournamentUsers(bool isTournamentStarted, int playersCount, int playerPosPercent) {
         if (isTournamentStarted) {
-            if (playersCount % 2 > 0) {
+            if (playersCount % 10 == 1 && playersCount % 100 != 11) {
                 usersCountInfo.text = string.Format(
                     "Всего {0} участник, вы входите в {1}% лучших",
                     playersCount, playerPosPercent);
@@ -88,7 +88,7 @@ public class TournamentPage : MonoBehaviour
                     "Всего {0} участников, вы входите в {1}% лучших",
                     playersCount, playerPosPercent);
         } else {
-            if (playersCount % 2 > 0) {
+            if (playersCount % 10 == 1 && playersCount % 100 != 11) {
                 usersCountInfo.text = string.Format("Всего {0} участник", playersCount);
             }
             else
@@ -181,6 +181,7 @@ public class TournamentPage : MonoBehaviour
     private void InstantiateRooms(HTTPRequest request, HTTPResponse response) {
         Debug.Log("Find tournament rooms result: " + response.DataAsText);
         RoomInfo[] data = JsonUtility.FromJson<RoomInfoArrayJSON>(response.DataAsText).result;
+        Clear(roomsRoot);
         foreach (RoomInfo item in data) {
             if (item.Owner.id != user.uid) {
                 Instantiate(roomPrefab, roomsRoot).GetComponent<RoomTemplate>().Initialize(item);

@@ -34,6 +34,9 @@ namespace Tests
             g.Until(() => g.L.notificationOverlay.text.text == "Пользователь с этим email не найден!");
             g.Do($"type Login.email {anna.Email}", "type Login.password wrong", "tap Login.TryLogin");
             g.Until(() => g.L.notificationOverlay.text.text == "Неверный пароль!");
+            g.StopServer();
+            g.Do("tap Login.TryLogin");
+            g.Until(() => g.L.notificationOverlay.text.text == "Нет связи с сервером!");
             Assert.Equal(Layer.Login, g.Layer);
         }
 

@@ -64,6 +64,9 @@ namespace Tests
             g.Until(() => g.Layer == Layer.Lobby && g.L.lobbyPage.countdown.activeSelf);
             Assert.Equal(("Анна Петрова", "Борис", "100"), (g.L.lobbyPage.player.playerName.text, g.L.lobbyPage.opponent.playerName.text, g.L.lobbyPage.bankAmount.text));
             Assert.False(g.L.room.isMyRoom);
+            g.L.ResetRoom();
+            g.Wait(2.5f);
+            Assert.Equal(Layer.Lobby, g.Layer);
         }
 
         [Fact]
@@ -204,6 +207,8 @@ namespace Tests
 
             int accepted = boris.CreateRoom(50, invited: g.User.uid);
             g.Until(() => g.L.yesNoOverlay.gameObject.activeSelf);
+            Peer.SignUp(g, "Вера").Join(boris.CreateRoom(60));
+            g.Wait(0.5f);
             g.Do("tap YesNoOverlay.Yes");
             g.Until(() => g.Layer == Layer.Lobby && g.L.room.info?.id == accepted);
         }

@@ -38,6 +38,10 @@ namespace Tests
             Assert.Equal("league1", g.L.profile.leagueImage.image.sprite.name);
             g.L.profile.leagueImage.Refresh(3);
             Assert.Equal("league3", g.L.profile.leagueImage.image.sprite.name);
+
+            UnityEngine.Object.Destroy(g.L.serverEventHandler.gameObject);
+            g.Wait(0.1f);
+            Assert.Equal(SocketManager.States.Closed, g.Socket().State);
         }
 
         [Fact]

@@ -67,7 +67,7 @@ namespace Tests
             Until(() => Socket() != null && Socket().State == SocketManager.States.Open);
         }
 
-        private SocketManager Socket() => (SocketManager)typeof(ServerEventHandler)
+        public SocketManager Socket() => (SocketManager)typeof(ServerEventHandler)
             .GetField("socketManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(L.serverEventHandler);
 
         /// <summary>Runs typed taps as the host does; returns what the last one printed.</summary>

@@ -108,17 +108,19 @@ namespace Tests
         }
 
         [Fact]
-        public void AvatarDownloadIsRetriedThenShowsThePlaceholderAndRefusesOutsideNames()
+        public void AvatarDownloadIsRetriedThenShowsThePlaceholderAndKeepsNamesInsideTheDataFolder()
         {
             using var g = new Game();
             AvatarImage avatar = g.L.userPage.avatarImage;
             g.L.serverRequestManager.baseUrl = "http://127.0.0.1:9";
+            File.WriteAllBytes(Path.Combine(g.DataPath, "3_avatar_outside.png"), new byte[] { 7 });
+            avatar.Show("x/../../../outside.png", 3);
+            Assert.Equal(new byte[] { 7 }, ((Texture2D)avatar.image.texture).data);
             var log = new StringWriter();
             TextWriter console = Console.Error;
             Console.SetError(log);
             try
             {
-                avatar.Show("x/../../../outside.png", 3);
                 avatar.Show("uploads/3_avatar.jpg", 3);
                 g.Until(() => avatar.image.texture == avatar.vopros);
             }
@@ -126,7 +128,6 @@ namespace Tests
             {
                 Console.SetError(console);
             }
-            Assert.Contains("Avatar path is outside of the data folder", log.ToString());
             Assert.Equal(4, log.ToString().Split("Request to http://127.0.0.1:9/").Length - 1);
         }
 
@@ -149,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnotherRoomsOverdueLeavesThePlayerWhereTheyAre()
+        public void AnotherRoomsEventsLeaveThePlayerWhereTheyAre()
         {
             using var g = new Game(overdueSeconds: "1");
             g.SignUp("Анна Петрова");
@@ -158,6 +159,10 @@ namespace Tests
             g.Do("tap SideMenuPageButton[1].EnableLayerWithFastgameCheck Profile");
             g.Until(() => g.L.fastgamePage.roomTemplateRoot.childCount == 0, 5);
             Assert.Equal(Layer.Profile, g.Layer);
+
+            foreach (string channel in new[] { "OnRoomUserJoined", "OnRoomRoundStarted", "OnRoomRoundFinished", "OnRoomNextRound", "OnRoomFightFinished" })
+                FrameTests.Raise(g.L.serverEventHandler, channel, $"{{\"data\":{{\"room_id\":{room},\"user_joined\":1,\"current_round\":1,\"winner_id\":1}}}}");
+            Assert.Equal((Layer.Profile, null), (g.Layer, g.L.room.info));
         }
 
         [Fact]
@@ -182,6 +187,13 @@ namespace Tests
             g.Do("type NewGamePage.betSlider 50", "tap NewGamePage.OnCreateClick");
             g.Until(() => g.L.notificationOverlay.gameObject.activeSelf);
             Assert.NotEmpty(g.L.notificationOverlay.text.text);
+            Assert.Equal((Layer.Fastgame, null), (g.Layer, g.L.room.info));
+
+            g.L.notificationOverlay.gameObject.SetActive(false);
+            Peer.SignUp(g, "Борис").CreateRoom(500);
+            g.Until(() => g.L.fastgamePage.roomTemplateRoot.childCount > 0);
+            g.Do("tap RoomTemplate[0].OnPointerClick");
+            g.Until(() => g.L.notificationOverlay.gameObject.activeSelf);
             Assert.Equal((Layer.Fastgame, null), (g.Layer, g.L.room.info));
         }
 

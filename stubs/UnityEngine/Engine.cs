@@ -15,7 +15,7 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        internal enum Message { Awake, OnEnable, Start, LateUpdate }
+        internal enum Message { Awake, OnEnable, Start, LateUpdate, OnDestroy }
 
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Object> pendingDestroy = new List<Object>();
@@ -196,7 +196,7 @@ namespace UnityEngine
             foreach (var g in subtree)
                 foreach (var c in g.components.ToArray())
                 {
-                    if (c is MonoBehaviour mb) StopCoroutines(mb);
+                    if (c is MonoBehaviour mb) { StopCoroutines(mb); if (mb.awakened) Send(mb, Message.OnDestroy); }
                     c.destroyed = true;
                 }
             var parent = go.transform.parentT;

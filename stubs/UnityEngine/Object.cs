@@ -142,7 +142,7 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Base of the game's scripts. Messages (Awake, OnEnable, Start, LateUpdate) are found by name.</summary>
+    /// <summary>Base of the game's scripts. Messages (Awake, OnEnable, Start, LateUpdate, OnDestroy) are found by name.</summary>
     public class MonoBehaviour : Behaviour
     {
         internal bool awakened, enableCalled, started;
@@ -162,5 +162,7 @@ namespace UnityEngine
         {
             if (routine != null && ReferenceEquals(routine.owner, this)) Engine.StopCoroutine(routine);
         }
+
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 }
