@@ -84,7 +84,7 @@ public class RoomTemplate : MonoBehaviour, IPointerClickHandler
 
         // room.info and room.settings come from the join response, and the lobby is then filled
         // from that same response.
-        RoomInfoResult result = JsonUtility.FromJson<RoomInfoJSON>(response.DataAsText).result;
+        RoomInfoResult result = json.result;
         room.info = result.room_info;
         room.settings = result.settings;
         lobbyPage.WriteInfoIntoLobby(request, response);
