@@ -13,14 +13,14 @@ public class EndOfRoundPage : MonoBehaviour {
 
 	private Room room;
 	private User user;
-	private RoundPage endOfRoundPage;
+	private RoundPage roundPage;
 	private ServerEventHandler serverEventHandler;
 	private int waitingCounter;
 
 	public void Initialize() {
 		room = UBuild.ServiceLocator.GetInstance().room;
 		user = UBuild.ServiceLocator.GetInstance().user;
-		endOfRoundPage = UBuild.ServiceLocator.GetInstance().roundPage;
+		roundPage = UBuild.ServiceLocator.GetInstance().roundPage;
 		serverEventHandler = UBuild.ServiceLocator.GetInstance().serverEventHandler;
 		serverEventHandler.onRoomRoundFinished += OnRoundFinished;
 		waitingCounter = timer;

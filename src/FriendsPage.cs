@@ -33,11 +33,10 @@ public class FriendsPage : MonoBehaviour
     void OnGetFriends(HTTPRequest request, HTTPResponse response)
     {
         Debug.Log("Get friends data: " + response.DataAsText);
-        FriendListJSON friends = JsonUtility.FromJson<FriendListJSON>(response.DataAsText);
-        this.friends = friends.result;
+        friends = JsonUtility.FromJson<FriendListJSON>(response.DataAsText).result;
         // An empty list leaves the root empty, because RefreshFriends already cleared it.
-        if (this.friends.Length == 0) return;
-        foreach (Friend friend in this.friends)
+        if (friends.Length == 0) return;
+        foreach (Friend friend in friends)
         {
             Instantiate(friendPrefab, friendsRoot).GetComponent<FriendTemplate>().Initialize(friend.UserConnected, friend.connection_type);
         }

@@ -43,50 +43,48 @@ public class GameoverPage : MonoBehaviour
         if (room.info == null || data.room_id != room.info.id) return;
         rateDelta.transform.parent.parent.gameObject.SetActive(true);
         gameoverLayer.EnableLayer();
-        int delta1;
-        int delta2;
+        int playerScore;
+        int opponentScore;
         string winnerName = "Anonymous";
-        bool isPrimaryUser = false;
-        // delta1 is always the local player's score. The owner is the primary user, so the scores
-        // swap when the player joined someone else's room.
+        bool isPlayerWinner = false;
+        // The owner is the primary user, so the scores swap when the player joined someone else's
+        // room.
         if (room.isMyRoom)
         {
-            delta1 = data.primary_user_score;
-            delta2 = data.slave_user_score;
+            playerScore = data.primary_user_score;
+            opponentScore = data.slave_user_score;
         }
         else
         {
-            delta2 = data.primary_user_score;
-            delta1 = data.slave_user_score;
+            opponentScore = data.primary_user_score;
+            playerScore = data.slave_user_score;
         }
         if (data.winner_id == room.player.id)
         {
             winnerName = room.player.name;
             avatarImage.Show(room.player.profile_img, room.player.id);
-            // isPrimaryUser here means the local player won, and it chooses between the gained and
-            // lost text.
-            isPrimaryUser = true;
+            isPlayerWinner = true;
         }
         else if (data.winner_id == room.opponent.id)
         {
             winnerName = room.opponent.name;
             avatarImage.Show(room.opponent.profile_img, room.opponent.id);
-            isPrimaryUser = false;
+            isPlayerWinner = false;
         }
 
         string winnerText;
         // A win_type of 1 is a draw, and no score is shown.
         if (data.win_type == 1)
         {
-            winnerText = $"Ничья";
+            winnerText = "Ничья";
         }
         else
         {
-            winnerText = $"Со счётом <color=#ffaa10> {delta1}:{delta2}</color> побеждает {winnerName}";
+            winnerText = $"Со счётом <color=#ffaa10> {playerScore}:{opponentScore}</color> побеждает {winnerName}";
         }
         this.winnerName.text = winnerText;
 
-        string rateDeltaText = $"{(isPrimaryUser ? "Вы получили {0} баллов рейтинга" : "Вы потеряли {0} баллов рейтинга")}";
+        string rateDeltaText = isPlayerWinner ? "Вы получили {0} баллов рейтинга" : "Вы потеряли {0} баллов рейтинга";
         // The sign of rate_delta is dropped, because the wording already says gained or lost. For
         // example, -12 shows as 12.
         rateDelta.text = System.String.Format(rateDeltaText, System.Math.Abs(data.rate_delta));

@@ -87,8 +87,8 @@ public class ServerEventHandler : MonoBehaviour
     {
         // RemoveEventName(true) strips the event name and the array brackets from the packet
         // payload, so the first event argument can be parsed as a single JSON object.
-        var jsonTestNotifData = JsonUtility.FromJson<ChatNotificationJSON>(packet.RemoveEventName(true));
-        var data = jsonTestNotifData.data;
+        var json = JsonUtility.FromJson<ChatNotificationJSON>(packet.RemoveEventName(true));
+        var data = json.data;
         Debug.Log(packet.RemoveEventName(true));
         Debug.LogFormat("Chat notification! new messages:" + data.count_new_messages + ", user id: " + data.user_id);
         if (onChatNotification != null) onChatNotification(data);
