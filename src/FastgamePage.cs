@@ -43,7 +43,7 @@ public class FastgamePage : MonoBehaviour
     {
         // Rooms with fight_type 2 or 3 never appear in this list.
         if (result.data.fight_type == 3 || result.data.fight_type == 2) return;
-        serverRequestManager.GetRoomInfo(new OnRequestFinishedDelegate(InstantiateRoom), result.data.room_id);
+        serverRequestManager.GetRoomInfo(InstantiateRoom, result.data.room_id);
     }
 
     public void InstantiateRoom(HTTPRequest request, HTTPResponse response)

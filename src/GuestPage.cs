@@ -19,7 +19,7 @@ public class GuestPage : MonoBehaviour
     public void TrySignUpGuest()
     {
         // A guest signs up with a fixed name and an empty login and password.
-        serverRequestManager.SignUp(OnSignUpFinished, "Гость", "", "", (int)(SignUp_ReferalTypes.GUEST));
+        serverRequestManager.SignUp(OnSignUpFinished, "Гость", "", "", (int)SignUp_ReferalTypes.GUEST);
     }
 
     public void OnSignUpFinished(HTTPRequest request, HTTPResponse response)

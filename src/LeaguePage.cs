@@ -44,8 +44,7 @@ public class LeaguePage : MonoBehaviour
     void OnGetLeagueInfo(HTTPRequest request, HTTPResponse response)
     {
         Debug.Log("Get league info result: " + response.DataAsText);
-        LeagueInfoData info = JsonUtility.FromJson<LeagueInfoJSON>(response.DataAsText).result;
-        this.info = info;
+        info = JsonUtility.FromJson<LeagueInfoJSON>(response.DataAsText).result;
         bidsInfo = info.LeagueBidVariants;
         Show(info);
     }
@@ -95,7 +94,7 @@ public class LeaguePage : MonoBehaviour
         Clear();
         Debug.Log("Get participaints result: " + response.DataAsText);
         ParticipaintsData[] result = JsonUtility.FromJson<ParticipaintsJSON>(response.DataAsText).result;
-        participaints = JsonUtility.FromJson<ParticipaintsJSON>(response.DataAsText).result;
+        participaints = result;
         if (result == null || result.Length == 0) return;
         foreach (ParticipaintsData participaint in result)
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using l = UnityEngine;
 using UnityEngine.UI;
 
 using BestHTTP;
@@ -50,7 +49,7 @@ public class NewGamePage : MonoBehaviour
 
     public void CreateLobby(HTTPRequest request, HTTPResponse response)
     {
-        l.Debug.Log(response.DataAsText);
+        Debug.Log(response.DataAsText);
 
         RoomInfoJSON result = JsonUtility.FromJson<RoomInfoJSON>(response.DataAsText);
 

@@ -54,9 +54,7 @@ public class NotificationsCounter : MonoBehaviour
 
     private void OnGetNotifications(HTTPRequest request, HTTPResponse response)
     {
-        var result = JsonUtility.FromJson<MessageNotificationsJSON>(response.DataAsText);
-
-        MessageNotificationsData notifications = result.result;
+        MessageNotificationsData notifications = JsonUtility.FromJson<MessageNotificationsJSON>(response.DataAsText).result;
 
         SetCounter(notifications.count);
     }

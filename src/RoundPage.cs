@@ -98,8 +98,7 @@ public class RoundPage : MonoBehaviour
     {
         roundLayer.EnableLayer();
         Debug.Log(response.DataAsText);
-        var flow = JsonUtility.FromJson<FlowJSON>(response.DataAsText).result;
-        this.flow = flow;
+        flow = JsonUtility.FromJson<FlowJSON>(response.DataAsText).result;
         
         playerAvatars.InitializeFlow(flow);
         StartGame();

@@ -100,18 +100,16 @@ public class TournamentPage : MonoBehaviour
 
     public void OnShowTournamentUsers(HTTPRequest request, HTTPResponse response) {
         Debug.Log("Show tournament users result: " + response.DataAsText);
-        TournamentData data = JsonUtility.FromJson<TournamentJSON>(response.DataAsText).result;
         tournamentData = JsonUtility.FromJson<TournamentJSON>(response.DataAsText);
-        foreach (var item in data.TournamentUsers) {
+        foreach (var item in tournamentData.result.TournamentUsers) {
             Instantiate(friendsPrefab, usersRoot.transform).GetComponent<FriendTemplate>().Initialize(item.User, 0);
         }
     }
 
     private void ChoseTournament(HTTPRequest request, HTTPResponse response) {
-        TournamentListData[] datas = JsonUtility.FromJson<TournamentListJSON>(response.DataAsText).result;
+        tournaments = JsonUtility.FromJson<TournamentListJSON>(response.DataAsText).result;
         Debug.Log("Welcome tournament data: " + response.DataAsText);
-        tournaments = datas;
-        ShowWelcomeTournament(datas[user.userInfo.league_id]);
+        ShowWelcomeTournament(tournaments[user.userInfo.league_id]);
     }
 
     public void ShowWelcomeTournament(TournamentListData data) {
