@@ -25,8 +25,8 @@ public class FriendTemplate : MonoBehaviour, IPointerClickHandler
         this.info = info;
         friendName.text = info.name;
         userPage = UBuild.ServiceLocator.GetInstance().userPage;
-        // A connection type of 1 marks the user as banned and shows the block mask.
-        isBanned = connectionType == 1;
+        // A blocked connection marks the user as banned and shows the block mask.
+        isBanned = connectionType == (int)User_SetUserConnection_ConnectionTypes.BLOCKED;
         blockMask.SetActive(isBanned);
         leagueImage.Refresh(info.league_id);
         // A missing picture or the literal text "null" keeps the default avatar.

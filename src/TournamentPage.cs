@@ -102,7 +102,7 @@ public class TournamentPage : MonoBehaviour
         Debug.Log("Show tournament users result: " + response.DataAsText);
         tournamentData = JsonUtility.FromJson<TournamentJSON>(response.DataAsText);
         foreach (var item in tournamentData.result.TournamentUsers) {
-            Instantiate(friendsPrefab, usersRoot.transform).GetComponent<FriendTemplate>().Initialize(item.User, 0);
+            Instantiate(friendsPrefab, usersRoot.transform).GetComponent<FriendTemplate>().Initialize(item.User, (int)User_SetUserConnection_ConnectionTypes.FRIEND);
         }
     }
 
