@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 to 8: the account.</summary>
+    /// <summary>The account.</summary>
     public class AccountTests
     {
         [Fact]

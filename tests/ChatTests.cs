@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 21 to 23: chat.</summary>
+    /// <summary>Chat: the room, private conversations, the unread counter.</summary>
     public class ChatTests
     {
         private static string[] Messages(Transform root, string side) =>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 9 to 20: the fast game.</summary>
+    /// <summary>The fast game.</summary>
     public class FastGameTests
     {
         private static RoomTemplate Room(Game g, int id) =>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 32 and 33: the frame of the game and the server events.</summary>
+    /// <summary>The frame of the game and the server events.</summary>
     public class FrameTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 27 and 28: the league and the tournament.</summary>
+    /// <summary>The league and the tournament.</summary>
     public class LeagueTests
     {
         [Fact]

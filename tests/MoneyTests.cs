@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 29 to 31: the cash desk, the balance, Facebook sharing.</summary>
+    /// <summary>The cash desk, the balance, Facebook sharing.</summary>
     public class MoneyTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The rules, branches and error paths the jobs rest on.</summary>
+    /// <summary>The rules, branches and error paths the game rests on.</summary>
     public class RulesTests
     {
         private static T Part<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();

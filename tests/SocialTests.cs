@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 24 to 26: friends, the user page, ratings.</summary>
+    /// <summary>Friends, the user page, ratings.</summary>
     public class SocialTests
     {
         private static FriendTemplate[] Rows(Game g) => g.Entries<FriendTemplate>(g.L.friendsPage.friendsRoot);
