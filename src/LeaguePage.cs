@@ -93,10 +93,9 @@ public class LeaguePage : MonoBehaviour
         // Clears before parsing, so an empty or null result leaves the list empty.
         Clear();
         Debug.Log("Get participaints result: " + response.DataAsText);
-        ParticipaintsData[] result = JsonUtility.FromJson<ParticipaintsJSON>(response.DataAsText).result;
-        participaints = result;
-        if (result == null || result.Length == 0) return;
-        foreach (ParticipaintsData participaint in result)
+        participaints = JsonUtility.FromJson<ParticipaintsJSON>(response.DataAsText).result;
+        if (participaints == null || participaints.Length == 0) return;
+        foreach (ParticipaintsData participaint in participaints)
         {
             Instantiate(friendPrefab, participaintsRoot).GetComponent<FriendTemplate>().Initialize(participaint.User, (int)User_SetUserConnection_ConnectionTypes.NONE);
         }
